@@ -1,4 +1,3 @@
-using Zaltenor.MailDex.Lib.Calendar;
 
 namespace Zaltenor.Mail
 {

@@ -123,7 +123,8 @@ namespace Zaltenor.Mail
         public static void GenerateFiles(IDataObject data, MailLink[] links, bool check_unique)
         {
             var dataObj = data as DataObject;
-            var sc = dataObj.GetFileDropList();
+            // Mono gives null rather than an empty list when the object holds no files yet.
+            var sc = dataObj.GetFileDropList() ?? new System.Collections.Specialized.StringCollection();
 
             if (!check_unique)
             {

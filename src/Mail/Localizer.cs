@@ -56,6 +56,8 @@ namespace Zaltenor.Mail {
 		/// the target file exists.
 		/// </summary>
 		static public string Form_Question_FileOverwriteText = "File already exists in specified folder. Do you want to overwrite it?";
+		static public string Error = "Error";
+		static public string Ok = "OK";
 
 		// table
 		static public string MailTable_FieldSubject = "Subject";

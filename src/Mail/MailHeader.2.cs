@@ -247,9 +247,8 @@ namespace Zaltenor.Mail
         /// <param name="reader"></param>
         public override void LoadFromXML(XmlReader reader)
         {
-            // ReadStartElement moves the reader past the start tag; the attribute reads below then
-            // run against the node the reader has moved to.
-            reader.ReadStartElement("MailHeader");
+            // The attributes are read on the element itself; the reader moves past it only after them.
+            reader.MoveToContent();
             string val;
 
             // Every attribute is optional; a missing one leaves the current value, including the
@@ -296,9 +295,8 @@ namespace Zaltenor.Mail
             if ((val = reader.GetAttribute("SourceSubFormat")) != null)
                 this.SourceSubFormat = (MailFileFormat) Enum.Parse(typeof(MailFileFormat), val);
 
-            // Expects the element to end right after the attributes; a header with child content
-            // does not fit this reader.
-            reader.ReadEndElement();
+            // Moves past the element: an empty one ends at its start tag, one with content at its end tag.
+            reader.Skip();
         }
 
         /// <summary>
@@ -320,16 +318,16 @@ namespace Zaltenor.Mail
                 this._WriteXMLAttribute(writer, "Subject", this.Subject);
 
             if (this.From != null)
-                this._WriteXMLAttribute(writer, "From", this.From.ToString());
+                this._WriteXMLAttribute(writer, "From", this.From.PackToString());
 
             if (this.To != null)
-                this._WriteXMLAttribute(writer, "To", this.To.ToString());
+                this._WriteXMLAttribute(writer, "To", this.To.PackToString());
 
             if (this.CC != null)
-                this._WriteXMLAttribute(writer, "CC", this.CC.ToString());
+                this._WriteXMLAttribute(writer, "CC", this.CC.PackToString());
 
             if (this.BCC != null)
-                this._WriteXMLAttribute(writer, "BCC", this.BCC.ToString());
+                this._WriteXMLAttribute(writer, "BCC", this.BCC.PackToString());
 
             // Same year test as HasDeliveryTime, so a time LoadFromXML cannot turn back into a
             // real value is never written.
@@ -397,7 +395,7 @@ namespace Zaltenor.Mail
         public static MailHeader UnpackHeaderFromString(string s, string dateFormat)
         {
             // The dateFormat parameter is not used; times travel as file-time ticks.
-            var reader = XmlReader.Create(new StringReader(s));
+            var reader = XmlReader.Create(new StringReader(s), _xmlReadSettings);
             var header = new MailHeader();
             header.LoadFromXML(reader);
             return header;
@@ -405,7 +403,7 @@ namespace Zaltenor.Mail
 
         public static MailHeader[] UnpackHeadersFromString(string s, string dateFormat)
         {
-            var reader = XmlReader.Create(new StringReader(s));
+            var reader = XmlReader.Create(new StringReader(s), _xmlReadSettings);
             var arr = new List<MailHeader>();
             // Each LoadFromXML call reads one MailHeader element, and the loop runs until the
             // reader reaches the end of the input.

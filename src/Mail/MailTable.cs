@@ -231,7 +231,7 @@ namespace Zaltenor.Mail {
                 removed = false;
             } else {
                 // Inside a transaction the row is only marked deleted, so Rollback can restore it.
-                _data_table.Rows.Remove(dr);
+                dr.Delete();
                 if (!_in_transaction)
                     _data_table.AcceptChanges();
                 removed = true;
@@ -411,9 +411,9 @@ namespace Zaltenor.Mail {
         private DataRow _GetRowById(int id) {
             DataRow row = null;
             // Linear scan, so each lookup costs O(rows). Cast (int)item[0] throws if a row has a
-            // null Id.
+            // null Id. A row marked deleted is removed already and is not found.
             foreach (DataRow item in _data_table.Rows) {
-                if ((int)item[0] == id) {
+                if (item.RowState != DataRowState.Deleted && (int)item[0] == id) {
                     row = item;
                     break;
                 }

@@ -4,8 +4,6 @@ using System.Text.RegularExpressions;
 using Zaltenor.Mail;
 using Zaltenor.Toys;
 using System.Reflection;
-using HtmlDocument = mshtml.IHTMLDocument2;
-using Zaltenor.Mail.MailKitProviders.MailKit;
 using Zaltenor.MailDex.Lib.PST.Messaging;
 using System.Collections.Specialized;
 using Zaltenor.MailDex.Lib.Messaging;

@@ -5,6 +5,7 @@ using Zaltenor.Mail.Classes;
 using Zaltenor.MailDex.Lib.PST.Messaging;
 using Zaltenor.MailDex.Lib.Util;
 using Zaltenor.Toys;
+using Localizer = Zaltenor.Mail.Localizer;
 
 namespace Zaltenor.MV.Mail
 {

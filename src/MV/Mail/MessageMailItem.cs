@@ -532,8 +532,10 @@ namespace Zaltenor.MV.Mail
 
 			targetMsg.Subject = Msg.Subject != null ? Msg.Subject : String.Empty;
 			targetMsg.Date = Msg.SubmittedTime;
-			// DateTime.MinValue marks a missing delivery time and leaves the received date unset.
-			targetMsg.ReceivedDate = Msg.DeliveryTime != DateTime.MinValue ? (DateTime?)Msg.DeliveryTime : null;
+			// The delivery time goes in as the date of a Received header (RFC 5322); DateTime.MinValue
+			// marks a missing delivery time and adds no header.
+			if (Msg.DeliveryTime != DateTime.MinValue)
+				targetMsg.Headers.Add(HeaderId.Received, "; " + DateUtils.FormatDate(Msg.DeliveryTime));
 
 			string address = (Msg.FromEmailAddressType == "SMTP") ? Msg.FromEmailAddress : Msg.FromSMTPAddress;
 			if (address == null) address = String.Empty;

@@ -1,4 +1,3 @@
-using mshtml;
 
 namespace Zaltenor.Mail.Classes
 {
