@@ -48,11 +48,6 @@ namespace Zaltenor.MailDex.Lib.Messaging
         }
 
         protected abstract Dictionary<PropertyID, object> ReadProperties();
-
-        protected static object TimeOrNull(DateTime time)
-        {
-            return time == DateTime.MinValue ? (object)null : time;
-        }
     }
 
     public class Recipient : MessagingObject
@@ -256,6 +251,11 @@ namespace Zaltenor.MailDex.Lib.Messaging
                 { PropertyID.PR_MESSAGE_SIZE, Size },
                 { PropertyID.PR_HASATTACH, HasAttachments }
             };
+        }
+
+        private static object TimeOrNull(DateTime time)
+        {
+            return time == DateTime.MinValue ? (object)null : time;
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Zaltenor.MailDex.Lib.Readers
     {
         public abstract Message ReadMessage(string entryId);
 
-        public abstract List<Message> ReadMessages();
+        internal abstract List<Message> ReadMessages();
 
         public virtual void Dispose()
         {
@@ -62,7 +62,7 @@ namespace Zaltenor.MailDex.Lib.Readers
         /// A MIME message as a Message. Its delivery time is the date of its newest Received
         /// header, the one on top.
         /// </summary>
-        protected static Message FromMime(MimeMessage mime, string entryId)
+        internal static Message FromMime(MimeMessage mime, string entryId)
         {
             MailboxAddress from = mime.From.Mailboxes.FirstOrDefault();
             string received = mime.Headers[HeaderId.Received];
@@ -155,7 +155,7 @@ namespace Zaltenor.MailDex.Lib.Readers
             return FromMime(MimeMessage.Load(_path), string.Empty);
         }
 
-        public override List<Message> ReadMessages()
+        internal override List<Message> ReadMessages()
         {
             return new List<Message> { ReadMessage(string.Empty) };
         }
@@ -179,7 +179,7 @@ namespace Zaltenor.MailDex.Lib.Readers
             return FromMime(new MimeParser(_stream, MimeFormat.Mbox).ParseMessage(), entryId);
         }
 
-        public override List<Message> ReadMessages()
+        internal override List<Message> ReadMessages()
         {
             _stream.Position = 0;
             var parser = new MimeParser(_stream, MimeFormat.Mbox);
@@ -211,7 +211,7 @@ namespace Zaltenor.MailDex.Lib.Readers
             _path = path;
         }
 
-        public override List<Message> ReadMessages()
+        internal override List<Message> ReadMessages()
         {
             return new List<Message> { ReadMessage(string.Empty) };
         }

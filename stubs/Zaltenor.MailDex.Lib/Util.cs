@@ -19,20 +19,13 @@ namespace Zaltenor.MailDex.Lib.Util
         /// <summary>The part before "::".</summary>
         public string FilePath { get; private set; }
 
-        /// <summary>The part after "::".</summary>
-        public string FolderPath { get; private set; }
-
         /// <summary>
         /// False for a path with no "::" after its first character.
         /// </summary>
         public static bool TryParse(string path, out MailContainerPath containerPath)
         {
             int index = path.IndexOf(MailContainerPath_DoubleColon, StringComparison.Ordinal);
-            containerPath = index <= 0 ? null : new MailContainerPath
-            {
-                FilePath = path.Substring(0, index),
-                FolderPath = path.Substring(index + MailContainerPath_DoubleColon.Length)
-            };
+            containerPath = index <= 0 ? null : new MailContainerPath { FilePath = path.Substring(0, index) };
             return containerPath != null;
         }
     }
