@@ -10,7 +10,8 @@ namespace Zaltenor.Mail.Tests
     /// <summary>Jobs 7 and 9: the message page and the reply header.</summary>
     public class FormatterTests
     {
-        private static readonly Regex Placeholder = new Regex(@"@@@\w+@@@|\{[a-z_]+\}");
+        /// <summary>A {key} or @@@key@@@ that no value replaced.</summary>
+        internal static readonly Regex Placeholder = new Regex(@"@@@\w+@@@|\{[a-z_0-9]+\}");
 
         internal static string File(string name)
         {

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Text;
-using System.Text.RegularExpressions;
 using Xunit;
 using Zaltenor.MV.Mail;
 using Zaltenor.Toys;
@@ -11,8 +10,6 @@ namespace Zaltenor.Mail.Tests
     /// <summary>Job 8: the HTML header.</summary>
     public class HtmlHeaderTests
     {
-        private static readonly Regex Placeholder = new Regex(@"\{[a-z_0-9]+\}");
-
         [Fact]
         public void VisibleHeaderLinksAddressesAndAttachments()
         {
@@ -23,7 +20,7 @@ namespace Zaltenor.Mail.Tests
             Assert.DoesNotContain("chart.png", header);
             Assert.DoesNotContain("BCc", header);
             Assert.Contains("border-bottom: 1px solid #557EB4;", header);
-            Assert.DoesNotMatch(Placeholder, header);
+            Assert.DoesNotMatch(FormatterTests.Placeholder, header);
         }
 
         [Fact]
@@ -36,7 +33,7 @@ namespace Zaltenor.Mail.Tests
             Assert.DoesNotContain("mailto:", header);
             Assert.DoesNotContain("attachment://", header);
             Assert.DoesNotContain("<img", header);
-            Assert.DoesNotMatch(Placeholder, header);
+            Assert.DoesNotMatch(FormatterTests.Placeholder, header);
         }
 
         [Fact]
@@ -62,7 +59,7 @@ namespace Zaltenor.Mail.Tests
                 string header = MailHTMLHeader.Generate(item, config, MailFiles.DateFormat);
                 Assert.Contains(label, header);
                 Assert.Contains(value, header);
-                Assert.DoesNotMatch(Placeholder, header);
+                Assert.DoesNotMatch(FormatterTests.Placeholder, header);
             }
         }
 
