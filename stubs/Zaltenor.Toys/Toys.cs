@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
 namespace Zaltenor.Toys
@@ -104,13 +105,13 @@ namespace Zaltenor.Toys
     public static class FieldReplacer
     {
         /// <summary>
-        /// Replaces each "{key}" of the template with the value of that key.
+        /// Replaces each "{key}" of the template, a word in braces, with the value of that key, or
+        /// with nothing when no value was given for it, so that a row left out leaves no trace.
+        /// Values put in are not searched again.
         /// </summary>
         public static string Process(string template, NameValueCollection values)
         {
-            foreach (string key in values)
-                template = template.Replace("{" + key + "}", values[key]);
-            return template;
+            return Regex.Replace(template, @"\{(\w+)\}", match => values[match.Groups[1].Value] ?? string.Empty);
         }
     }
 

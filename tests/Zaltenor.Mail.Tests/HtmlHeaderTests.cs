@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text;
+using MimeKit;
 using Xunit;
 using Zaltenor.MV.Mail;
 using Zaltenor.Toys;
@@ -37,7 +38,7 @@ namespace Zaltenor.Mail.Tests
         }
 
         [Fact]
-        public void EmptyFieldsAppearWhenAsked()
+        public void EmptyFieldsAppearWhenAskedAndLeftOutOnesLeaveNoPlaceholder()
         {
             var withEmpty = new MailHTMLConfiguration { IncludeEmptyFields = true, IncludeAttachments = false, AddressesLinks = false, LineStyle = "dotted" };
             MessageMailItem item = MailFiles.Item(MailFiles.Mbox);
@@ -45,6 +46,15 @@ namespace Zaltenor.Mail.Tests
             Assert.Contains("Received&nbsp;time:&nbsp;&nbsp;</span></td><td><span class=\"MailHeader4_98F329BE-E7D1-46AE-A08C-B8679E86ECF9\">2020-03-04 08:00</span>", header);
             Assert.Contains("BCc:&nbsp;&nbsp;</span></td><td><span class=\"MailHeader4_98F329BE-E7D1-46AE-A08C-B8679E86ECF9\"></span>", header);
             Assert.Contains("Alice Example &lt;alice@example.com&gt;", header);
+            Assert.DoesNotContain("{att}", header);
+
+            var mime = new MimeMessage { Date = new DateTimeOffset(2020, 3, 3, 10, 15, 0, TimeSpan.Zero), Body = new TextPart("plain") { Text = "Body" } };
+            mime.From.Add(new MailboxAddress("Alice Example", "alice@example.com"));
+            string noSubject = Path.Combine(MailFiles.NewFolder(), "no-subject.eml");
+            mime.WriteTo(noSubject);
+            string printable = MailHTMLHeader.Generate(MailFiles.Item(noSubject), MailHTMLConfiguration.Printable, MailFiles.DateFormat);
+            Assert.DoesNotContain("{subject}", printable);
+            Assert.Contains("From:&nbsp;&nbsp;</span></td><td><span class=\"MailHeader4_98F329BE-E7D1-46AE-A08C-B8679E86ECF9\">Alice Example", printable);
         }
 
         [Theory]
