@@ -48,8 +48,8 @@ namespace Zaltenor.Mail.Tests
             Assert.Contains("Alice Example &lt;alice@example.com&gt;", header);
             Assert.DoesNotContain("{att}", header);
 
-            var mime = new MimeMessage { Date = new DateTimeOffset(2020, 3, 3, 10, 15, 0, TimeSpan.Zero), Body = new TextPart("plain") { Text = "Body" } };
-            mime.From.Add(new MailboxAddress("Alice Example", "alice@example.com"));
+            MimeMessage mime = MailFiles.Mime(string.Empty);
+            mime.Body = new TextPart("plain") { Text = "Body" };
             string noSubject = Path.Combine(MailFiles.NewFolder(), "no-subject.eml");
             mime.WriteTo(noSubject);
             string printable = MailHTMLHeader.Generate(MailFiles.Item(noSubject), MailHTMLConfiguration.Printable, MailFiles.DateFormat);

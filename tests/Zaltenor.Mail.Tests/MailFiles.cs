@@ -138,7 +138,7 @@ namespace Zaltenor.Mail.Tests
             return path;
         }
 
-        private static MimeMessage Mime(string subject)
+        internal static MimeMessage Mime(string subject)
         {
             var mime = new MimeMessage { Subject = subject, Date = new DateTimeOffset(2020, 3, 3, 10, 15, 0, TimeSpan.Zero) };
             mime.From.Add(new MailboxAddress("Alice Example", "alice@example.com"));
