@@ -171,9 +171,9 @@ namespace Zaltenor.Mail
                 (data as DataObject).SetText(sb.ToString());
 
                 var do1 = data as DataObject;
-                // ASCII encoding turns every non-ASCII character, such as a Cyrillic subject, into
-                // '?' in this stream.
-                var ms1 = new MemoryStream(System.Text.Encoding.ASCII.GetBytes(sb.ToString()));
+                // UTF-16, as the XML declaration says, so non-ASCII text such as a Cyrillic subject
+                // is kept in this stream.
+                var ms1 = new MemoryStream(System.Text.Encoding.Unicode.GetBytes(sb.ToString()));
 
                 do1.SetData("Text", false, ms1);
             }

@@ -95,7 +95,7 @@ namespace Zaltenor.Mail
 					{
 						// A store outside the document folder cannot be linked relatively, so it
 						// gets an absolute file link.
-						relativeLink = "file://" + attachmentsStorePath;
+						relativeLink = attachmentsStorePathUri.AbsoluteUri;
 					}
 				}
 

@@ -64,7 +64,7 @@ namespace Zaltenor.Mail
             if (MailAddressType.SMTP == type && !string.IsNullOrEmpty(address))
                 return name + "," + address + "," + type.ToString();
             else
-                return name + "," + type.ToString();
+                return name + ",," + type.ToString();
         }
 
         public string PackToString()

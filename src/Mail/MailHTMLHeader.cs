@@ -260,7 +260,7 @@ namespace Zaltenor.Mail
                 target.Add("all_day_event", _GenerateRow(Localizer.MailHeader_All_Day_Event, _appointment.AllDayEvent.ToString()));
                 target.Add("reminder", _GenerateRow(Localizer.MailHeader_Reminder, (_appointment.ReminderSet ? _appointment.ReminderTime.ToString() : "Not set")));
                 target.Add("category", _GenerateRow(Localizer.MailHeader_Category, (_appointment.NameKeywords == null ? "Not set" : string.Join(", ", _appointment.NameKeywords))));
-                target.Add("recurrence", _GenerateRow(Localizer.MailHeader_Recurrence, (_appointment.Recurring ? string.Format("Occurs {0}", (_appointment.RecurrencePatternString == null ? _appointment.RecurrencePattern : _appointment.RecurrencePattern)) : "Not set")));
+                target.Add("recurrence", _GenerateRow(Localizer.MailHeader_Recurrence, (_appointment.Recurring ? string.Format("Occurs {0}", (_appointment.RecurrencePatternString == null ? _appointment.RecurrencePattern : _appointment.RecurrencePatternString)) : "Not set")));
             }
             else if (header.MessageClass == MessageClass.IPMTask)
             {

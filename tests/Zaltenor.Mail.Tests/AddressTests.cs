@@ -22,13 +22,15 @@ namespace Zaltenor.Mail.Tests
         {
             var list = new MailAddresses { new MailAddress("Al", "al@x.com", MailAddressType.SMTP), new MailAddress("Bo", "bo@x.com", MailAddressType.EX) };
             string packed = list.PackToString();
-            Assert.Equal("Al,al@x.com,SMTP|Bo,EX", packed);
+            Assert.Equal("Al,al@x.com,SMTP|Bo,,EX", packed);
 
             MailAddresses unpacked = MailAddresses.UnpackFromString(packed + "|Cy,cy@x.com,OTHER|bad");
-            Assert.Equal(2, unpacked.Count);
+            Assert.Equal(3, unpacked.Count);
             Assert.Equal("al@x.com", unpacked[0].Address);
-            Assert.Equal("Cy", unpacked[1].Name);
-            Assert.Equal(MailAddressType.SMTP, unpacked[1].Type);
+            Assert.Equal("Bo", unpacked[1].Name);
+            Assert.Equal(MailAddressType.EX, unpacked[1].Type);
+            Assert.Equal("Cy", unpacked[2].Name);
+            Assert.Equal(MailAddressType.SMTP, unpacked[2].Type);
             Assert.Empty(MailAddresses.UnpackFromString(""));
             Assert.Null(MailAddress.UnpackFromString("Bo,EX"));
         }

@@ -21,6 +21,7 @@ namespace Zaltenor.Mail.Tests
             MailHeader first = headers[0];
             Assert.Equal("Alice Example <alice@example.com>", first.From.ToString());
             Assert.Equal("Bob Example <bob@example.com>", first.To.ToString());
+            Assert.Empty(first.CC);
             Assert.Equal(MailFileFormat.MBOX, first.SourceFormat);
             Assert.Equal(MailFiles.Mbox, first.SourcePath);
             Assert.Equal("/", first.InternalPath);
@@ -60,7 +61,7 @@ namespace Zaltenor.Mail.Tests
             list.Add(new MailLink("d.mbox", "1"));
             list.Add(new MailLink("d.mbox", "2"));
             Assert.Equal(4, list.Count);
-            Assert.Equal(new[] { "9" }, list.FindPath("c.pst").Entries);
+            Assert.True(list.FindPath("c.pst").LoadAll);
             Assert.Equal(new[] { "1", "2" }, list.FindPath("d.mbox").Entries);
             Assert.True(list.FindPath("a.pst").LoadAll);
 

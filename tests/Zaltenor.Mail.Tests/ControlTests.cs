@@ -79,6 +79,25 @@ namespace Zaltenor.Mail.Tests
         }
 
         [Fact]
+        public void ADisposedLinkInfoNoLongerFollowsALocalizerUpdate()
+        {
+            string old = Localizer.Control_LinkInfo_Path;
+            var control = new LinkInfoControl();
+            Control caption = control.Controls["labelPath"];
+            control.Dispose();
+            try
+            {
+                Localizer.Control_LinkInfo_Path = "Pfad:";
+                LocalizerContext.Update();
+                Assert.Equal(old, caption.Text);
+            }
+            finally
+            {
+                Localizer.Control_LinkInfo_Path = old;
+            }
+        }
+
+        [Fact]
         public void ProblemFileDialogShowsItsTextsImageAndRepairLink()
         {
             using (var form = new ProblemFileForm("box.pst"))

@@ -95,7 +95,11 @@ namespace Zaltenor.Mail.Tests
             Assert.Contains(@"\par \b Subject: \b0 Quarterly report\par \par\par ",
                 MessageHeaderFormatter.FormatHeader(item, MessageHeaderFormatter.GetFormatRTF(), MailFiles.DateFormat));
             string html = MessageHeaderFormatter.FormatHeader(item, MessageHeaderFormatter.GetFormatHTML(), MailFiles.DateFormat);
-            Assert.StartsWith("<html><body><p><br><br><hr/><br><b>From: </b>Alice Example <alice@example.com><br>", html);
+            Assert.StartsWith("<html><body><p><br><br><hr/><br><b>From: </b>Alice Example &lt;alice@example.com&gt;<br>", html);
+
+            item.Header.Subject = @"<i>a</i> {\b b}";
+            Assert.Contains(@"Subject: \b0 <i>a</i> \{\\b b\}\par", MessageHeaderFormatter.FormatHeader(item, MessageHeaderFormatter.GetFormatRTF(), MailFiles.DateFormat));
+            Assert.Contains(@"Subject: </b>&lt;i&gt;a&lt;/i&gt; {\b b}<br>", MessageHeaderFormatter.FormatHeader(item, MessageHeaderFormatter.GetFormatHTML(), MailFiles.DateFormat));
         }
 
         [Fact]

@@ -39,7 +39,9 @@ namespace Zaltenor.Mail.Tests
             Assert.Contains(properties, p => p.Name == "PR_SUBJECT" && p.Value == "Quarterly report" && p.ParentId == 0);
             Assert.Contains(properties, p => p.Name == "Attachment" && p.Id == 0x37000001 && p.Value == null);
             Assert.Contains(properties, p => p.Name == "PR_ATTACH_LONG_FILENAME" && p.Value == "notes.txt" && p.ParentId == 0x37000001);
-            Assert.Contains(properties, p => p.Name == "PR_EMAIL_ADDRESS" && p.Value == "dave@example.com" && p.ParentId == 0x0C000000);
+            Assert.Contains(properties, p => p.Name == "PR_EMAIL_ADDRESS" && p.Value == "bob@example.com" && p.ParentId == 0x0C000000);
+            int[] recipients = properties.Where(p => p.Name == "Recipient").Select(p => p.Id).ToArray();
+            Assert.Equal(recipients.Distinct(), recipients);
         }
 
         [Fact]
@@ -114,7 +116,7 @@ namespace Zaltenor.Mail.Tests
 
             string text = Path.Combine(folder, "body.txt");
             MailFiles.Item(MailFiles.Mbox).SaveBody(text);
-            Assert.False(File.Exists(text));
+            Assert.Equal("Body 0", File.ReadAllText(text).Trim());
         }
 
         [Fact]

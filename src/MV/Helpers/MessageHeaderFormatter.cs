@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 using Zaltenor.Mail;
 using Zaltenor.MV.Mail;
@@ -21,6 +22,8 @@ namespace Zaltenor.MV.Helpers
             public string[] elementTags;
             public string[] elementNameTags;
             public string[] elementValueTags;
+            /// <summary>Turns a field's text into text of the output kind; null leaves it as is.</summary>
+            public Func<string, string> encodeValue;
         }
 
         /// <summary>
@@ -68,6 +71,8 @@ namespace Zaltenor.MV.Helpers
             // The bold run is switched off after the colon, so only the field name and colon are
             // bold.
             fmt.elementNameTags[1] = @": \b0 ";
+            // A backslash or brace in a field's text is escaped, so it stays text.
+            fmt.encodeValue = s => s?.Replace(@"\", @"\\").Replace("{", @"\{").Replace("}", @"\}");
             return fmt;
         }
 
@@ -82,6 +87,7 @@ namespace Zaltenor.MV.Helpers
 
             fmt.elementNameTags[0] = "<b>";
             fmt.elementNameTags[1] = ": </b>";
+            fmt.encodeValue = System.Net.WebUtility.HtmlEncode;
             return fmt;
         }
 
@@ -99,7 +105,7 @@ namespace Zaltenor.MV.Helpers
             res.Append(fmt.elementNameTags[1]);
 
             res.Append(fmt.elementValueTags[0]);
-            res.Append(elementValue);
+            res.Append(fmt.encodeValue != null ? fmt.encodeValue(elementValue) : elementValue);
             res.Append(fmt.elementValueTags[1]);
 
             res.Append(fmt.elementTags[1]);
@@ -130,8 +136,7 @@ namespace Zaltenor.MV.Helpers
             {
                 AddElement(sb, Localizer.Reply_Header_Sent, mailItem.Header.DeliveryTime.ToString(dateFormat), fmt);
             }
-            // The subject goes in as is and is never encoded, so any markup in it passes into RTF
-            // or HTML output.
+            // The subject, like the other values, is encoded for RTF or HTML output by AddElement.
             AddElement(sb, Localizer.Reply_Header_Subject, mailItem.Header.Subject, fmt);
 
             sb.Append(fmt.outerTags[1]);

@@ -15,17 +15,21 @@ namespace Zaltenor.MV.Mail
     public static class MailManagerReplacementHelper
     {
         /// <summary>
-        /// A plain flag rather than a lock: a second call while one is running fails at once with a
-        /// warning instead of waiting.
+        /// A flag checked and set under a lock: a second call while one is running fails at once
+        /// with a warning instead of waiting.
         /// </summary>
         private static bool _busy;
+        private static readonly object _busyLock = new object();
 
         public static long CollectHeaders(IEnumerable<MailLink> links, ICollection<MailHeader> to)
         {
             long res = 0;
-            if (_busy)
-                throw new WarningException(Localizer.MailManager_WarningBusy);
-            _busy = true;
+            lock (_busyLock)
+            {
+                if (_busy)
+                    throw new WarningException(Localizer.MailManager_WarningBusy);
+                _busy = true;
+            }
             try
             {
                 var paths = new CollectList();
@@ -48,9 +52,12 @@ namespace Zaltenor.MV.Mail
         public static long CollectHeaders(IEnumerable<string> paths, ICollection<MailHeader> to)
         {
             long res = 0;
-            if (_busy)
-                throw new WarningException(Localizer.MailManager_WarningBusy);
-            _busy = true;
+            lock (_busyLock)
+            {
+                if (_busy)
+                    throw new WarningException(Localizer.MailManager_WarningBusy);
+                _busy = true;
+            }
             try
             {
                 var collectPaths = new CollectList();

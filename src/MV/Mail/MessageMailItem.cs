@@ -230,8 +230,8 @@ namespace Zaltenor.MV.Mail
                     }
                 }
 
-				// Each call numbers its children from zero, so entries from Recipients, BCC and CC
-				// can share the same Id.
+				// Each call numbers its children on from the rows an earlier call added with the same
+				// tag, so entries from Recipients, BCC and CC get Ids of their own.
 				if (Msg.Recipients != null)
 					processChildProperties(Msg.Recipients, 0x0C000000, "Recipient", ref ret);
 				if (Msg.BCC != null)
@@ -247,7 +247,8 @@ namespace Zaltenor.MV.Mail
         }
 		
 		/// <summary>
-		/// For each child this adds a parent row with a null Value and Id mapiTag + index, then one
+		/// For each child this adds a parent row with a null Value and Id mapiTag + index (counted on
+		/// from the parent rows already in the list with that tag), then one
 		/// row per non-null property whose ParentId points at that row. For example, the third
 		/// attachment with properties gets Id 0x37000002.
 		/// </summary>
@@ -257,7 +258,8 @@ namespace Zaltenor.MV.Mail
 			if (childCollection == null)
 				return;
 
-			int counter = 0;
+			// The index goes on after the parent rows that an earlier call added with this tag.
+			int counter = mailProperties.Count(p => p.ParentId == 0 && p.MAPITag == mapiTag && p.Name == name);
 			foreach(MessagingObject child in childCollection)
 			{
 				// Children without properties are skipped before counter++, so they use no index.
@@ -481,10 +483,10 @@ namespace Zaltenor.MV.Mail
 
         public void SaveBody(string path)
         {
-            // Only HTML and RTF bodies are written; a plain text body creates no file.
+            // An HTML body is exported with its images; an RTF or plain text body is written as is.
             if (this.BodyType == Zaltenor.Mail.BodyType.HTML)
                 ExportBodyHTML(path);
-			else if (this.BodyType == Zaltenor.Mail.BodyType.RTF)
+			else
 			    saveBody(path, this.Body);
         }
 
@@ -557,6 +559,8 @@ namespace Zaltenor.MV.Mail
 			{
 				// If every attachment is skipped, the multipart holds only the body.
 				var multipart = new Multipart("mixed");
+				// The body goes first, so readers show it as the message and the files after it.
+				multipart.Add(builder.ToMessageBody());
 				foreach (Attachment attach in Msg.Attachments)
 				{
 					try
@@ -591,8 +595,6 @@ namespace Zaltenor.MV.Mail
 					}
 
 				} // end foreach attach
-				// The body goes after the attachments, so it is the last part of multipart/mixed.
-				multipart.Add(builder.ToMessageBody());
 				targetMsg.Body = multipart;
 			} 
 

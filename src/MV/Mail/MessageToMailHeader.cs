@@ -59,10 +59,10 @@ namespace Zaltenor.MV.Mail
 						to.AddressType == "EX" ? MailAddressType.EX : MailAddressType.SMTP));
                        }
             }
-			else
+			else if (!string.IsNullOrEmpty(displayAddress))
 			{
 				// some mail files may not actually contain data we need in the
-				// 'recipient' field so we need to use the 'displayStr' return
+				// 'recipient' field so we need to use the 'displayStr' return; an empty one adds none
 				addresses.Add(new MailAddress
 				{
 					Name = displayAddress

@@ -45,11 +45,12 @@ namespace Zaltenor.Mail.Classes
         public void Add(MailLink link)
         {
             // Links with the same source path merge into one CollectPath. The match uses
-            // case-sensitive string equality.
+            // case-sensitive string equality. A path that already loads the whole file keeps
+            // doing so.
             CollectPath collectPath = this.FindPath(link.SourcePath);
             if (collectPath == null)
                 _col.Add(new CollectPath(link.SourcePath, link.EntryId));
-            else
+            else if (!collectPath.LoadAll)
                 collectPath.AddEntry(link.EntryId);
             /* it doesn't know exactly how many emails in PST file
              * so it adds 0

@@ -131,6 +131,8 @@ namespace Zaltenor.Mail.Controls
         {
             if (disposing && (components != null))
                 components.Dispose();
+            if (disposing)
+                Zaltenor.Toys.LocalizerContext.EventUpdate -= new EventHandler(_LocalizerContext_EventUpdate);
             base.Dispose(disposing);
         }
         private void InitializeComponent()

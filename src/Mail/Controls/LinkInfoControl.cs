@@ -28,7 +28,8 @@ namespace Zaltenor.Mail.Controls
         {
             this.InitializeComponent();
             this._Localize();
-            // The handler goes on a static event, so that event keeps a reference to this control.
+            // The handler goes on a static event, so that event keeps a reference to this control
+            // until Dispose removes it.
             Zaltenor.Toys.LocalizerContext.EventUpdate += new EventHandler(_LocalizerContext_EventUpdate);
         }
         #endregion
@@ -101,6 +102,8 @@ namespace Zaltenor.Mail.Controls
         {
             if (disposing && (components != null))
                 components.Dispose();
+            if (disposing)
+                Zaltenor.Toys.LocalizerContext.EventUpdate -= new EventHandler(_LocalizerContext_EventUpdate);
             base.Dispose(disposing);
         }
         private void InitializeComponent()
