@@ -61,13 +61,13 @@ namespace Zaltenor.Mail
         {
             // Assumes the IDataObject is a DataObject; the cast gives null for any other
             // implementation, and the next line then throws.
-            var do1 = data as DataObject;
+            var dataObject = data as DataObject;
             string[] files = null;
-            if (do1.ContainsFileDropList())
+            if (dataObject.ContainsFileDropList())
             {
                 var flist = new List<string>();
-                var sc1 = do1.GetFileDropList();
-                foreach (string f in sc1)
+                var dropList = dataObject.GetFileDropList();
+                foreach (string f in dropList)
                 {
                     // Only files whose extension gives a known mail format are kept, so an empty
                     // array means files were dropped but none were mail.
@@ -170,12 +170,12 @@ namespace Zaltenor.Mail
 
                 (data as DataObject).SetText(sb.ToString());
 
-                var do1 = data as DataObject;
+                var dataObject = data as DataObject;
                 // UTF-16, as the XML declaration says, so non-ASCII text such as a Cyrillic subject
                 // is kept in this stream.
-                var ms1 = new MemoryStream(System.Text.Encoding.Unicode.GetBytes(sb.ToString()));
+                var textStream = new MemoryStream(System.Text.Encoding.Unicode.GetBytes(sb.ToString()));
 
-                do1.SetData("Text", false, ms1);
+                dataObject.SetData("Text", false, textStream);
             }
         }
     }

@@ -180,39 +180,39 @@ namespace Zaltenor.Mail
 
         public static string GetFileFilterByFormat(MailFileFormat format)
         {
-            string ext = null;
+            string filter = null;
             switch (format)
             {
                 case MailFileFormat.PST:
-                    ext = PstFileFilter;
+                    filter = PstFileFilter;
                     break;
 
                 case MailFileFormat.MSG:
-                    ext = MsgFileFilter;
+                    filter = MsgFileFilter;
                     break;
 
                 case MailFileFormat.OLM:
-                    ext = OLMFileFilter;
+                    filter = OLMFileFilter;
                     break;
 
                 case MailFileFormat.EML:
-                    ext = EmlFileFilter;
+                    filter = EmlFileFilter;
                     break;
 
                 case MailFileFormat.EMLX:
-                    ext = EmlxFileFilter;
+                    filter = EmlxFileFilter;
                     break;
 
                 case MailFileFormat.MBOX:
-                    ext = MboxFileFilter;
+                    filter = MboxFileFilter;
                     break;
 
                 default:
-                    ext = null;
+                    filter = null;
                     break;
             }
 
-            return ext;
+            return filter;
         }
 
         /// <summary>
@@ -267,10 +267,10 @@ namespace Zaltenor.Mail
             string ext = Path.GetExtension(link.SourcePath).ToLower().Trim('.').Trim();
             // A path with "thunderbird" in it and no extension is taken as a mailbox and named as
             // PST-style output (.MSG).
-            bool mbox_is_empty_string = link.SourcePath.ToLower().Contains("thunderbird") && String.IsNullOrEmpty(ext);
+            bool mbox_without_extension = link.SourcePath.ToLower().Contains("thunderbird") && String.IsNullOrEmpty(ext);
             if ((link.SourceFormat == MailFileFormat.PST
                || link.SourceFormat == MailFileFormat.OST
-               || link.SourceFormat == MailFileFormat.OLM) || mbox_is_empty_string )
+               || link.SourceFormat == MailFileFormat.OLM) || mbox_without_extension )
             {   //Формируем имя файла только для PST(OST, OLM) или MBOX (EML, MHT).
 
                 if (link is MailHeader)
@@ -395,18 +395,18 @@ namespace Zaltenor.Mail
         /// </summary>
         private static MailFileFormat _ExtractSubFormat(MailFileFormat format, string fname)
         {
-            var format1 = MailFileFormat.Unknown;
+            var subFormat = MailFileFormat.Unknown;
             var ext = System.IO.Path.GetExtension(fname).TrimStart('.').ToUpper();
 
             if (Helper.OstExtension == ext)
-                format1 = MailFileFormat.OST;
+                subFormat = MailFileFormat.OST;
             else if (Helper.MhtExtension == ext)
-                format1 = MailFileFormat.MHT;
+                subFormat = MailFileFormat.MHT;
             else if (Helper.MhtmlExtension == ext)
-                format1 = MailFileFormat.MHTML;
+                subFormat = MailFileFormat.MHTML;
 
 
-            return format1;
+            return subFormat;
         }
 
         public static IMailItem GetMailFromHeader(MailHeader mailHeader)

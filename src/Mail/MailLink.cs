@@ -219,12 +219,12 @@ namespace Zaltenor.Mail
         public static MailLink UnpackLinkFromString(string s)
         {
             var strReader = new StringReader(s);
-            var reader = new MailLink();
+            var link = new MailLink();
             using (var xmlReader = XmlReader.Create(strReader, _xmlReadSettings))
             {
-                reader.LoadFromXML(xmlReader);
+                link.LoadFromXML(xmlReader);
             }
-            return reader;
+            return link;
         }
 
         /// <summary>
@@ -240,9 +240,9 @@ namespace Zaltenor.Mail
             {
                 while (xmlReader.Read())
                 {
-                    var reader = new MailLink();
-                    reader.LoadFromXML(xmlReader);
-                    arr.Add(reader);
+                    var link = new MailLink();
+                    link.LoadFromXML(xmlReader);
+                    arr.Add(link);
                 }
             }
             return arr.ToArray();

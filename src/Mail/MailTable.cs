@@ -23,9 +23,9 @@ namespace Zaltenor.Mail {
             private IEnumerator _table_enum;
             private string dateFormat;
 
-            public TableEnumerator(IEnumerator tabel_enumerator, string dateFormat) {
+            public TableEnumerator(IEnumerator table_enumerator, string dateFormat) {
                 this.dateFormat = dateFormat;
-                this._table_enum = tabel_enumerator;
+                this._table_enum = table_enumerator;
             }
 
             #region IEnumerator<MailHeader> Members

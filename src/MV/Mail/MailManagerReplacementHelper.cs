@@ -103,9 +103,9 @@ namespace Zaltenor.MV.Mail
                 // read.
                 if (entry.Entries != null && entry.Entries.GetLength(0) > 0)
                 {
-                    foreach (var me in entry.Entries)
+                    foreach (var entryId in entry.Entries)
                     {
-                        var msg = MailReaderManager.Instance.ReadMessage(info.Item1, me);
+                        var msg = MailReaderManager.Instance.ReadMessage(info.Item1, entryId);
                         // Headers from listed entries keep the full path, but folder reads pass
                         // only the file path.
                         to.Add(MessageToMailHeader.Wrap(msg, entry.Path));

@@ -517,8 +517,8 @@ namespace Zaltenor.MV.Mail
 			else
 			{
 				// else we need to synthesize the MIME message before writing it to file
-				MimeMessage mimieMsg = ToMimeMessage();
-				mimieMsg.WriteTo(path);
+				MimeMessage mimeMsg = ToMimeMessage();
+				mimeMsg.WriteTo(path);
 			}
         }
 

@@ -52,11 +52,11 @@ namespace Zaltenor.MV.Mail
 			
             if (recipients != null && recipients.Count > 0)
             {
-                foreach (var to in recipients)
+                foreach (var recipient in recipients)
                 {
                     // EX recipients take SmtpAddress; all other types take EmailAddress.
-                    addresses.Add(new MailAddress(to.DisplayName, to.AddressType == "EX" ? to.SmtpAddress : to.EmailAddress,
-						to.AddressType == "EX" ? MailAddressType.EX : MailAddressType.SMTP));
+                    addresses.Add(new MailAddress(recipient.DisplayName, recipient.AddressType == "EX" ? recipient.SmtpAddress : recipient.EmailAddress,
+						recipient.AddressType == "EX" ? MailAddressType.EX : MailAddressType.SMTP));
                        }
             }
 			else if (!string.IsNullOrEmpty(displayAddress))
