@@ -1,8 +1,3 @@
-using System.Windows.Forms;
-
-using MsgKit;
-using MsgKit.Enums;
-
 namespace Zaltenor.Mail
 {
     /// <summary>

@@ -38,8 +38,7 @@ namespace Zaltenor.Mail
             else if (try_get_headers && data.GetDataPresent(DragAndDrop.HeaderDropFormat))
             {
                 string s = data.GetData(DragAndDrop.HeaderDropFormat) as string;
-                var headers = MailHeader.UnpackHeadersFromString(s, dateFormat);
-                links = headers;
+                links = MailHeader.UnpackHeadersFromString(s, dateFormat);
             }
 
             return links;

@@ -280,9 +280,7 @@ namespace Zaltenor.Mail
                     s = (link as MailHeader).Subject ?? "no_subject";
                     if (s.Length > 50)
                         s = s.Substring(0, 50);
-                    System.Collections.Generic.List<char> lst = new System.Collections.Generic.List<char>(System.IO.Path.GetInvalidFileNameChars()); //Имя файла не должно содержать следующие символы.
-
-                    s = Helper.ReplaceSymbols(s, lst.ToArray(), '_');
+                    s = Helper.ReplaceSymbols(s, System.IO.Path.GetInvalidFileNameChars(), '_'); //Имя файла не должно содержать следующие символы.
                     s += "." + Helper.MsgExtension;
                 }
                 else
@@ -301,8 +299,7 @@ namespace Zaltenor.Mail
                     s = (link as MailHeader).Subject ?? String.Empty;
                     if (s.Length > 50)
                         s = s.Substring(0, 50);
-                    System.Collections.Generic.List<char> lst = new System.Collections.Generic.List<char>(System.IO.Path.GetInvalidFileNameChars()); //Имя файла не должно содержать следующие символы.
-                    s = Helper.ReplaceSymbols(s, lst.ToArray(), '_');
+                    s = Helper.ReplaceSymbols(s, System.IO.Path.GetInvalidFileNameChars(), '_'); //Имя файла не должно содержать следующие символы.
                     s += "." + Helper.EmlExtension;
                 }
                 else

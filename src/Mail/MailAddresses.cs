@@ -43,7 +43,7 @@ namespace Zaltenor.Mail
                 // Entries without an SMTP address add nothing but still get a delimiter after the
                 // first text: SMTP a, EX, SMTP b gives "a++b".
                 if (MailAddressType.SMTP == address.Type && !string.IsNullOrEmpty(address.Address))
-                    retVal += address.Address.ToString();
+                    retVal += address.Address;
             }
 
             return retVal;

@@ -141,7 +141,7 @@ namespace Zaltenor.Mail
                 {
                     // Divides by 1000, not 1024: 2500 bytes give 2.5. A size of zero or less gives
                     // 0.
-                    this._sizeKB = this._size > 0 ? (decimal)this._size / (decimal)1000 : 0;
+                    this._sizeKB = this._size > 0 ? (decimal)this._size / 1000 : 0;
                 }
                 return this._sizeKB.Value; 
             

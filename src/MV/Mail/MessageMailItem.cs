@@ -528,9 +528,7 @@ namespace Zaltenor.MV.Mail
 		/// </summary>
 		private MimeMessage ToMimeMessage()
 		{
-			MimeMessage targetMsg = null;
-
-			targetMsg = new MimeMessage();
+			MimeMessage targetMsg = new MimeMessage();
 
 			targetMsg.Subject = Msg.Subject != null ? Msg.Subject : String.Empty;
 			targetMsg.Date = Msg.SubmittedTime;

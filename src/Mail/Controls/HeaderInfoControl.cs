@@ -83,7 +83,7 @@ namespace Zaltenor.Mail.Controls
             string to = this.Header.To != null ? this.Header.To.ToString() : string.Empty;
             string cc = this.Header.CC != null ? this.Header.CC.ToString() : string.Empty;
             string bcc = this.Header.BCC != null ? this.Header.BCC.ToString() : string.Empty;
-            string internalPath = this.Header.InternalPath != null ? this.Header.InternalPath.ToString() : string.Empty;
+            string internalPath = this.Header.InternalPath != null ? this.Header.InternalPath : string.Empty;
             // A time is shown only when its Has flag is set. Otherwise the label is blank, so an
             // unset DateTime is never displayed.
             if (this.Header.HasDeliveryTime)
