@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Zaltenor.Mail.Tests
 {
-    /// <summary>Job 13: the base for a caller's own mail item.</summary>
+    /// <summary>The base for a caller's own mail item.</summary>
     public class AbstractMailItemTests
     {
         [Fact]

@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Zaltenor.Mail.Tests
 {
-    /// <summary>Job 2: addresses.</summary>
+    /// <summary>Addresses.</summary>
     public class AddressTests
     {
         [Fact]

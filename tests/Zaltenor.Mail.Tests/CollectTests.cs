@@ -8,7 +8,7 @@ using Zaltenor.Toys;
 
 namespace Zaltenor.Mail.Tests
 {
-    /// <summary>Job 4: collecting headers.</summary>
+    /// <summary>Collecting headers.</summary>
     public class CollectTests
     {
         [Fact]

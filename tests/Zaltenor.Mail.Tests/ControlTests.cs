@@ -7,7 +7,7 @@ using Zaltenor.Toys;
 
 namespace Zaltenor.Mail.Tests
 {
-    /// <summary>Jobs 10, 11 and 12: the two info controls and the dialog.</summary>
+    /// <summary>The two info controls and the dialog.</summary>
     public class ControlTests
     {
         private static string Text(Control control, string name)

@@ -7,7 +7,7 @@ using Zaltenor.MV.Mail;
 
 namespace Zaltenor.Mail.Tests
 {
-    /// <summary>Jobs 7 and 9: the message page and the reply header.</summary>
+    /// <summary>The message page and the reply header.</summary>
     public class FormatterTests
     {
         /// <summary>A {key} or @@@key@@@ that no value replaced.</summary>

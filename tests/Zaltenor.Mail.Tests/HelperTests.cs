@@ -2,7 +2,7 @@ using Xunit;
 
 namespace Zaltenor.Mail.Tests
 {
-    /// <summary>Job 1: file kinds.</summary>
+    /// <summary>File kinds.</summary>
     public class HelperTests
     {
         [Fact]

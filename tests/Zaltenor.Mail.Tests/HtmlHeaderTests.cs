@@ -8,7 +8,7 @@ using Zaltenor.Toys;
 
 namespace Zaltenor.Mail.Tests
 {
-    /// <summary>Job 8: the HTML header.</summary>
+    /// <summary>The HTML header.</summary>
     public class HtmlHeaderTests
     {
         [Fact]

@@ -6,7 +6,7 @@ using Zaltenor.MV.Mail;
 
 namespace Zaltenor.Mail.Tests
 {
-    /// <summary>Job 6: the mail item.</summary>
+    /// <summary>The mail item.</summary>
     public class MailItemTests
     {
         private static readonly string NL = Environment.NewLine;

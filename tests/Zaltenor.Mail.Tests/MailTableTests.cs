@@ -6,7 +6,7 @@ using Zaltenor.Toys;
 
 namespace Zaltenor.Mail.Tests
 {
-    /// <summary>Job 5: the mail table.</summary>
+    /// <summary>The mail table.</summary>
     public class MailTableTests
     {
         private static MailTable Filled(out int updates)

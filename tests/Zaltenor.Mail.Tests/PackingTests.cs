@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Zaltenor.Mail.Tests
 {
-    /// <summary>Job 3: links and headers as text, and in a DataObject.</summary>
+    /// <summary>Links and headers as text, and in a DataObject.</summary>
     public class PackingTests
     {
         private static MailHeader NewHeader(string subject, string entryId)
